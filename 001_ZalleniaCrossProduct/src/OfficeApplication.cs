@@ -27,6 +27,37 @@ namespace Zallenia.CrossProduct
         public Excel.Application excelApp;
         public PowerPoint.Application ppApp;
 
+        public OfficeApplication() { }
+
+        public OfficeApplication(Word.Application app)
+        {
+            wordApp = app;
+            app.DocumentBeforeClose += m_objWord_DocumentBeforeClose;
+            app.WindowActivate += m_objWord_WindowActivate;
+            app.WindowSelectionChange += m_objWord_WindowSelectionChange;
+            app.ProtectedViewWindowActivate += m_objWord_ProtectedViewWindowActivate;
+        }
+
+        public OfficeApplication(Excel.Application app)
+        {
+            excelApp = app;
+            app.WorkbookBeforeClose += m_objExcel_WorkbookBeforeClose;
+            app.SheetActivate += m_objExcel_SheetActivate;
+            app.WorkbookOpen += m_objExcel_WorkbookOpen;
+            app.WindowActivate += m_objExcel_WindowActivate;
+            app.SheetSelectionChange += m_objExcel_SheetSelectionChange;
+            app.ProtectedViewWindowActivate += m_objExcel_ProtectedViewWindowActivate;
+        }
+
+        public OfficeApplication(PowerPoint.Application app)
+        {
+            ppApp = app;
+            app.PresentationBeforeClose += m_objPowerPoint_PresentationBeforeClose;
+            app.WindowActivate += m_objPowerPoint_WindowActivate;
+            app.WindowSelectionChange += m_objPowerPoint_WindowSelectionChange;
+            app.ProtectedViewWindowActivate += m_objPowerPoint_ProtectedViewWindowActivate;
+        }
+
         public object RealObject
         {
             get

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using Accessibility;
 
 namespace Microsoft.Office.Core
 {
@@ -7,7 +8,7 @@ namespace Microsoft.Office.Core
     /// COM interop view of an Office command bar. The GUID and DispIds must match the Office type
     /// library, or calls bind to the wrong members.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("000C0304-0000-0000-C000-000000000046")]
+    [Guid("000C0304-0000-0000-C000-000000000046")]
     public interface CommandBar : _IMsoOleAccDispObj, IAccessible
     {
         /// <summary>
@@ -17,7 +18,8 @@ namespace Microsoft.Office.Core
         string this[[In, Optional, MarshalAs(UnmanagedType.Struct)] object varChild] { [DispId(-5005)] [return: MarshalAs(UnmanagedType.BStr)] get; }
         string Name { [return: MarshalAs(UnmanagedType.BStr)] [DispId(1610874894)] get; [param: In, MarshalAs(UnmanagedType.BStr)] [DispId(1610874894)] set; }
         string NameLocal { [return: MarshalAs(UnmanagedType.BStr)] [DispId(1610874896)] get; [param: In, MarshalAs(UnmanagedType.BStr)] [DispId(1610874896)] set; }
-        object Parent { [return: MarshalAs(UnmanagedType.IDispatch)] [DispId(1610874898)] get; }
+        dynamic Parent { [return: MarshalAs(UnmanagedType.IDispatch)] [DispId(1610874898)] get; }
         int Id { [DispId(1610874916)] get; }
+        int Height { get; set; }
     }
 }

@@ -1,9 +1,10 @@
 using System;
 using System.Runtime.InteropServices;
+using Accessibility;
 
 namespace Microsoft.Office.Core
 {
-    [ComImport, TypeIdentifier, Guid("000C0308-0000-0000-C000-000000000046")]
+    [Guid("000C0308-0000-0000-C000-000000000046")]
     public interface CommandBarControl : _IMsoOleAccDispObj, IAccessible
     {
         /// <summary>
