@@ -5,7 +5,7 @@ namespace Zallenia.Lucene.Searcher
     using global::Lucene.Net.Analysis;
     using global::Lucene.Net.Documents;
     using global::Lucene.Net.Index;
-    using global::Lucene.Net.QueryParsers;
+    using global::Lucene.Net.QueryParsers.Classic;
     using global::Lucene.Net.Search;
     using global::Lucene.Net.Store;
     using Zallenia.Morphology.Lucene;
@@ -30,10 +30,10 @@ namespace Zallenia.Lucene.Searcher
             _directory = new RAMDirectory();
             // The same analyzer is used for indexing and for parsing queries, so word forms on
             // both sides reduce the same way.
-            _analyzer = new MorphoAnalyzer(global::Lucene.Net.Util.Version.LUCENE_30, language);
-            _indexWriter = new IndexWriter(_directory, _analyzer, IndexWriter.MaxFieldLength.LIMITED);
+            _analyzer = new MorphoAnalyzer(global::Lucene.Net.Util.LuceneVersion.LUCENE_48, language);
+            _indexWriter = new IndexWriter(_directory, new IndexWriterConfig(global::Lucene.Net.Util.LuceneVersion.LUCENE_48, _analyzer));
             var fields = new[] { CommandDocument.Fields.Description, CommandDocument.Fields.Caption };
-            _queryParser = new MultiFieldQueryParser(global::Lucene.Net.Util.Version.LUCENE_30, fields, _analyzer);
+            _queryParser = new MultiFieldQueryParser(global::Lucene.Net.Util.LuceneVersion.LUCENE_48, fields, _analyzer);
         }
 
         public void Add(CommandBase item)
@@ -57,13 +57,13 @@ namespace Zallenia.Lucene.Searcher
         /// </summary>
         public void Commit()
         {
-            _indexWriter.Optimize();
+            _indexWriter.ForceMerge(1);
             _indexWriter.Commit();
             _indexWriter.Dispose();
-            _searcher = new IndexSearcher(_directory, true);
+            _searcher = new IndexSearcher(DirectoryReader.Open(_directory));
         }
 
-        public List<SearchResult> Search(Zallenia.Lucene.Query query)
+        public List<SearchResult> Search(Query query)
         {
             var result = new List<SearchResult>();
             
@@ -75,7 +75,7 @@ namespace Zallenia.Lucene.Searcher
                 // Returns at most the 15 best-scoring commands.
                 var collector = TopScoreDocCollector.Create(15, true);
                 _searcher.Search(q, collector);
-                ScoreDoc[] hits = collector.TopDocs().ScoreDocs;
+                ScoreDoc[] hits = collector.GetTopDocs().ScoreDocs;
 
                 foreach (var scoreDoc in hits)
                 {
@@ -97,12 +97,11 @@ namespace Zallenia.Lucene.Searcher
             {
                 var doc = new Document();
                 // The Id is stored as text but not indexed. It is only read back after a hit.
-                doc.Add(new Field(Fields.Id, command.Id.ToString(System.Globalization.CultureInfo.InvariantCulture),
-                                  Field.Store.YES, Field.Index.NO));
-                doc.Add(new Field(Fields.Caption, command.Caption,
-                                  Field.Store.YES, Field.Index.ANALYZED));
-                doc.Add(new Field(Fields.Description, command.Description,
-                                  Field.Store.YES, Field.Index.ANALYZED));
+                doc.Add(new StoredField(Fields.Id, command.Id.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+                doc.Add(new TextField(Fields.Caption, command.Caption,
+                                  Field.Store.YES));
+                doc.Add(new TextField(Fields.Description, command.Description,
+                                  Field.Store.YES));
                 return doc;
             }
 

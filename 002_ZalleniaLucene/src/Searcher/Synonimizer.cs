@@ -50,7 +50,7 @@ namespace Zallenia.Lucene.Searcher
             return result;
         }
 
-        public void ExtendQuery(Zallenia.Lucene.Query query)
+        public void ExtendQuery(Query query)
         {
             foreach (var tocken in query)
             {
