@@ -158,8 +158,8 @@ namespace Zallenia.Brains
                     {
                         // After the two Adds the counter is two past the run id. Example: starting
                         // at 10, the ids are 10 and 11, the counter becomes 12, and the run id is
-                        // 12 - 1 = 11.
-                        lastTopId = idCounter - 1;
+                        // 12 - 2 = 10.
+                        lastTopId = idCounter - 2;
                     }
                 }
                 if (searcher.AreThereMoreCommands)
@@ -192,17 +192,17 @@ namespace Zallenia.Brains
                     }
                     break;
                 case "launchSecond":
-                    // Guards against stepping past the ids issued so far; it checks only the id
-                    // range, not which command a later id belongs to.
-                    if (lastTopId >= 0 && idCounter - lastTopId > 1)
-                    {
-                        Answer(lastTopId + 1);
-                    }
-                    break;
-                case "launchThird":
+                    // Each command holds two ids, so the n-th command's run id is 2(n-1) past the
+                    // first; guards against stepping past the ids issued so far.
                     if (lastTopId >= 0 && idCounter - lastTopId > 2)
                     {
                         Answer(lastTopId + 2);
+                    }
+                    break;
+                case "launchThird":
+                    if (lastTopId >= 0 && idCounter - lastTopId > 4)
+                    {
+                        Answer(lastTopId + 4);
                     }
                     break;
                 case "searchHowTo":

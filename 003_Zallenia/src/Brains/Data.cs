@@ -5,7 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Collections.Generic;
-using System.Windows;
+using MessageBox = System.Windows.Forms.MessageBox;
 using Zallenia.Utilities;
 using System.Globalization;
 using Zallenia.Brains.Chat;
