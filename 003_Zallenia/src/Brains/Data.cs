@@ -58,12 +58,15 @@ namespace Zallenia.Brains
             LemmLanguage = lemmLanguage[languagePrefix];
 
             // Loaded in the background while holding the tab mutex, so WaitForBindingTabs blocks
-            // until command data is ready.
+            // until command data is ready; the constructor returns once the mutex is held.
+            var loading = new ManualResetEvent(false);
             ThreadPool.QueueUserWorkItem((unused) => {
                 tabsBindingMutex.WaitOne();
+                loading.Set();
                 loadCommandData();
                 tabsBindingMutex.ReleaseMutex();
             });
+            loading.WaitOne();
         }
 
         private void loadCommandData()
