@@ -135,11 +135,14 @@ namespace Zallenia.Tests
                 int x = control.Left + control.Width / 2, y = control.Top + control.Height / 2;
 
                 bold.ClickShow();
-                Thread.Sleep(1000);
                 var pointer = (Form)HandPointerHolder.HandPointer;
+                for (int i = 0; i < 100 && !pointer.Visible; i++)
+                    Thread.Sleep(20);
                 Assert.Equal(new System.Drawing.Point(x + 4, y + 4), pointer.Location);
-                Thread.Sleep(2000);
+                for (int i = 0; i < 100 && Cursor.Position != new System.Drawing.Point(x, y); i++)
+                    Thread.Sleep(50);
                 Assert.Equal(new System.Drawing.Point(x, y), Cursor.Position);
+                Assert.False(pointer.Visible);
                 Assert.Empty(addIn.Ran());
             }
         }
