@@ -35,6 +35,10 @@ namespace Zallenia.Tests
             AIController.AIControllerBecomeFree += becameFree;
             addIn = new ThisAddIn(Host.RealObject);
             addIn.Startup();
+            // The ribbon tabs are bound in the background after the catalogue loads.
+            var data = AIController.GetInstance().DataInstance;
+            for (int i = 0; i < 200 && (data.commandData == null || !data.commandData.OfType<RibbonCommand>().Any(c => c.IsParentTabAvailable())); i++)
+                Thread.Sleep(50);
         }
 
         private void message(object sender, AIMessageEventArgs e) { lock (Balloons) Balloons.Add(e.Tag); }
