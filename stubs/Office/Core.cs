@@ -152,14 +152,6 @@ namespace Microsoft.Office.Core
         {
             Owner.Record("Control " + Id);
         }
-
-        public override void DoDefaultAction()
-        {
-            if (Role == RolePageTab)
-                base.DoDefaultAction();
-            else if (Role != RoleGrouping)
-                Owner.ExecuteMso(IdMso);
-        }
     }
 
     /// <summary>
