@@ -331,12 +331,7 @@ namespace Microsoft.Office.Core
         /// </summary>
         public object ActiveWindow
         {
-            get
-            {
-                if (active == null)
-                    throw new COMException("This command is not available because no document is open.");
-                return active;
-            }
+            get { return Active; }
         }
 
         protected TDocument Active
