@@ -48,6 +48,19 @@ namespace Zallenia
             Data.InitStaticData();
             AIController.CreateInstance(Application.ActiveFile);
             AIController.GetInstance().DataInstance.BindTabsAfter(TabBindingDelay);
+            try
+            {
+                showBalloonWindow();
+            }
+            catch (TypeLoadException)
+            {
+                // Mono has no WPF: BalloonWindow fails to load there, and the add-in runs on without it.
+            }
+        }
+
+        private void showBalloonWindow()
+        {
+            new BalloonWindow().Show();
         }
 
         public void Shutdown()
