@@ -47,7 +47,7 @@ namespace Zallenia.Tests
             Assert.Equal("a.docx", file.FullName());
             Assert.True(file.IsAvailable());
             Assert.False(file.IsComaptibilityMode());
-            document.Compatibility[Word.WdCompatibility.wdWW11IndentRules] = true;
+            document.CompatibilityMode = (int)Word.WdCompatibilityMode.wdWord2003;
             Assert.True(file.IsComaptibilityMode());
             Assert.True(file.Equals(new OfficeFile(document)));
             Assert.False(file.Equals(new OfficeFile(word.Open("b.docx"))));
@@ -56,7 +56,8 @@ namespace Zallenia.Tests
             var book = excel.Open("a.xlsx");
             book.Excel8CompatibilityMode = true;
             Assert.True(new OfficeApplication(excel).ActiveFile.IsComaptibilityMode());
-            Assert.True(new OfficeFile(book).Equals(new OfficeFile(excel.Open("b.xlsx"))));
+            Assert.True(new OfficeFile(book).Equals(new OfficeFile(book)));
+            Assert.False(new OfficeFile(book).Equals(new OfficeFile(excel.Open("b.xlsx"))));
             var powerPoint = new PowerPoint.Application();
             Assert.False(new OfficeFile(powerPoint.Open("a.pptx")).IsComaptibilityMode());
         }
@@ -99,11 +100,17 @@ namespace Zallenia.Tests
             Assert.True(application.ShowRibbon());
             Assert.Equal(new[] { "Mso MinimizeRibbon", "Mso HideRibbon" }, word.CommandBars.Ran);
 
+            word.Version = "16.0";
+            ribbon.Height = RibbonBar.CollapsedHeight;
+            Assert.Equal(OfficeApplication.RibbonState.Collapsed, application.GetRibbonState());
+            Assert.True(application.ShowRibbon());
+            Assert.Equal(3, word.CommandBars.Ran.Count);
+
             word.Version = "12.0";
             ribbon.Height = RibbonBar.HiddenHeight;
             Assert.Equal(OfficeApplication.RibbonState.Collapsed, application.GetRibbonState());
             Assert.False(application.ShowRibbon());
-            Assert.Equal(2, word.CommandBars.Ran.Count);
+            Assert.Equal(3, word.CommandBars.Ran.Count);
         }
 
         [Fact]
@@ -154,13 +161,14 @@ namespace Zallenia.Tests
             excelApplication.SelectionChanged += (s, e) => events.Add("select " + e.File.FullName());
             excel.Open("b.xlsx");
             excel.ActivateSheet();
+            excel.ActivateSheet(chart: true);
             excel.Select();
             var powerPoint = new PowerPoint.Application();
             var powerPointApplication = new OfficeApplication(powerPoint);
             powerPointApplication.FileBeforeClose += (s, e) => events.Add("close " + e.File.FullName());
             powerPoint.Close(powerPoint.Open("c.pptx"));
 
-            Assert.Equal(new[] { "activate b.xlsx", "activate b.xlsx", "select b.xlsx", "close c.pptx" }, events.Skip(4));
+            Assert.Equal(new[] { "activate b.xlsx", "activate b.xlsx", "activate b.xlsx", "select b.xlsx", "close c.pptx" }, events.Skip(4));
         }
     }
 }

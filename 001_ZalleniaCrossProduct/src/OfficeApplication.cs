@@ -338,7 +338,7 @@ namespace Zallenia.CrossProduct
                     {
                         return RibbonState.Visible;
                     }
-                    else if (Convert.ToInt32(ProductVersionByYear) >= 2013) // in 2013 word have collapsed and hidden states
+                    else if (Convert.ToDouble(ProductVersion, System.Globalization.CultureInfo.InvariantCulture) >= 15) // from 15.0 (2013) on, word has collapsed and hidden states
                     {
                         // From 2013 on, a height of 40 or more is Collapsed and anything lower is
                         // Hidden.
@@ -450,12 +450,10 @@ namespace Zallenia.CrossProduct
 
         private void m_objExcel_SheetActivate(object Sh)
         {
-            Excel.Worksheet sheet = Sh as Excel.Worksheet;
             if (WindowActivated != null)
             {
-                // Sh is cast with as, so activating a sheet that is not a Worksheet makes sheet
-                // null and this line throws.
-                WindowActivated(this, new ApplicationEventArgs(new OfficeFile(sheet.Application.ActiveWorkbook)));
+                // Sh is a worksheet or a chart sheet, so the workbook is read from the application.
+                WindowActivated(this, new ApplicationEventArgs(new OfficeFile(excelApp.ActiveWorkbook)));
             }
         }
 

@@ -90,9 +90,8 @@ namespace Zallenia.CrossProduct
         {
             if (wordFile != null)
             {
-                // Word reports compatibility through a single compatibility option, not through a
-                // file-format flag.
-                return wordFile.Compatibility[Word.WdCompatibility.wdWW11IndentRules];
+                // A document in the Word 97-2003 mode, as Excel8CompatibilityMode is for workbooks.
+                return wordFile.CompatibilityMode == (int)Word.WdCompatibilityMode.wdWord2003;
             }
             else if (excelFile != null)
             {
@@ -112,10 +111,10 @@ namespace Zallenia.CrossProduct
 
         public bool Equals(OfficeFile other)
         {
-            // Any two workbook wrappers compare equal, whatever their names.
+            // Two workbook wrappers compare equal when they wrap the same workbook.
             if ((excelFile != null) && (other.excelFile != null))
             {
-                return true;
+                return excelFile == other.excelFile;
             }
 
             // Otherwise equal when FullName matches, including two null names from unreachable

@@ -7,19 +7,23 @@ using Microsoft.Office.Core;
 
 namespace Microsoft.Office.Interop.Word
 {
-    public enum WdCompatibility
+    public enum WdCompatibilityMode
     {
-        wdWW11IndentRules = 53
+        wdWord2003 = 11,
+        wdWord2013 = 15
     }
 
     public class Document : OfficeDocument
     {
-        public readonly Dictionary<WdCompatibility, bool> Compatibility = new Dictionary<WdCompatibility, bool>
-        {
-            { WdCompatibility.wdWW11IndentRules, false }
-        };
+        /// <summary>
+        /// The Word version whose features the document keeps to; a new document has the host's.
+        /// </summary>
+        public int CompatibilityMode { get; set; }
 
-        public Document(string fullName) : base(fullName) { }
+        public Document(string fullName) : base(fullName)
+        {
+            CompatibilityMode = (int)WdCompatibilityMode.wdWord2013;
+        }
     }
 
     public class Window { }
@@ -125,6 +129,8 @@ namespace Microsoft.Office.Interop.Excel
         public Application Application { get; set; }
     }
 
+    public class Chart { }
+
     public class Range
     {
         public Application Application { get; set; }
@@ -151,11 +157,12 @@ namespace Microsoft.Office.Interop.Excel
         public Workbook ActiveWorkbook { get { return Active; } }
 
         /// <summary>
-        /// The host's part: the user switches to another sheet of the active workbook.
+        /// The host's part: the user switches to another sheet of the active workbook, a worksheet
+        /// or a chart sheet.
         /// </summary>
-        public void ActivateSheet()
+        public void ActivateSheet(bool chart = false)
         {
-            if (SheetActivate != null) SheetActivate(new Worksheet { Application = this });
+            if (SheetActivate != null) SheetActivate(chart ? (object)new Chart() : new Worksheet { Application = this });
         }
 
         protected override Workbook Create(string fullName) { return new Workbook(fullName); }
