@@ -93,6 +93,10 @@ namespace Zallenia.Tests
                 { 4, new ApplicationCommand { Id = 4, Caption = "Print", Description = "Print it.", ControlName = "FilePrintQuick" } },
                 { 5, new NonIndexableCommand { Id = 5, Caption = "Home", Description = "Home" } },
             };
+            var group = (CommandGroup)System.Activator.CreateInstance(typeof(CommandGroup), true);
+            foreach (var id in new[] { 1, 2, 3 })
+                group.AddItem(index[id]);
+            index[6] = group;
             var processor = new CommandProcessor(CommandData.FromIndex(index, "English"));
 
             processor.ProcessStaticstics();
@@ -109,6 +113,7 @@ namespace Zallenia.Tests
             var kept = processor.Commands.IDs.Select(id => processor.Commands[id]).OfType<Command>().Select(c => c.ControlName);
             Assert.Equal(new[] { "SaveRibbon", "FilePrint", "" }.OrderBy(n => n), kept.OrderBy(n => n));
             Assert.All(processor.Commands.IDs, id => Assert.True(id <= -10));
+            Assert.Equal(new[] { "SaveRibbon", "FilePrint" }, group.Items.Cast<Command>().Select(c => c.ControlName));
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Xunit;
 using Zallenia.CrossProduct;
 using Zallenia.Lucene;
+using Zallenia.Lucene.Utilities;
 using Zallenia.OfficeRibbon;
 
 namespace Zallenia.Tests
@@ -72,6 +73,31 @@ namespace Zallenia.Tests
             Assert.False(italic.IsEnabled());
             application.CommandBars.Controls["Underline"].Enabled = false;
             Assert.False(((RibbonCommand)byName(data, "UnderlineColorPicker")).IsVisible());
+
+            // The click of a dialog runs on a pool thread, where a failure would end the host.
+            var lost = new RibbonCommand { Id = 100, ControlName = "LostDialog", ControlType = "gallery", ParentTabName = "Nowhere" };
+            data.AppendIndexableCommands(new[] { lost });
+            data.BindApp(application);
+            Assert.Equal(ExecutionActionResult.DialogBoxOpen, lost.Execute());
+            Thread.Sleep(500);
+        }
+
+        [Fact]
+        public void ShowFindsAControlWithoutDescriptionByItsName()
+        {
+            var application = OfficeHost.Program.CreateHost("Word", "en_US");
+            var pictures = application.CommandBars.Controls["PictureInsertFromFile"];
+            pictures.Name = "Pictures...";
+            pictures.Description = pictures.Supertip = null;
+            Ribbon.Application = application;
+            var data = CommandData.Extract(application, "English");
+            data.BindApp(application);
+            Assert.True(data.BindTabs());
+
+            HandPointerHolder.HandPointer = HandPointer.Create();
+            ((RibbonCommand)byName(data, "PictureInsertFromFile")).Highlight();
+            var hand = new System.Drawing.Point(pictures.Left + pictures.Width / 2 + 4, pictures.Top + pictures.Height / 2 + 4);
+            Assert.Equal(hand, ((Form)HandPointerHolder.HandPointer).Location);
         }
 
         [Fact]

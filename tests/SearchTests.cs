@@ -39,6 +39,14 @@ namespace Zallenia.Tests
             var russian = catalogue("Russian", "Вставка таблицы в документ", "Полужирный текст");
             russian.ProcessSearchIndexation();
             Assert.Equal(new[] { 0 }, search(russian, "таблицу вставить"));
+
+            var halfNamed = CommandData.FromIndex(new Dictionary<int, CommandBase>
+            {
+                { 0, new ApplicationCommand { Id = 0, Caption = "Bold", Description = null } },
+                { 1, new ApplicationCommand { Id = 1, Caption = null, Description = "Make text italic" } },
+            }, "English");
+            halfNamed.ProcessSearchIndexation();
+            Assert.Equal(new[] { 0 }, search(halfNamed, "bold"));
         }
 
         [Fact]

@@ -192,9 +192,12 @@ namespace Zallenia.Lucene
             }
 
             // A control with no description falls back to its caption, so search always has text
-            // to index.
+            // to index, and is looked up on the ribbon by its name as the ribbon gives it.
             if (String.IsNullOrEmpty(description))
-                fullDescription = description = caption;
+            {
+                description = caption;
+                fullDescription = control.Name;
+            }
 
             var command = new RibbonCommand
                               {

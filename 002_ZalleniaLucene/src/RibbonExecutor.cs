@@ -72,6 +72,8 @@ namespace Zallenia.Lucene
 		private void refreshControlLink(Ribbon ribbonController)
 		{
 			refreshGroupLink(ribbonController);
+			if (_parentGroup == null)
+				return;
 
 			_parentGroup.Activate();
 
@@ -273,7 +275,8 @@ namespace Zallenia.Lucene
 		{
 			if (ControlName != null && ControlName.Contains("Dialog"))
 			{
-				ThreadPool.QueueUserWorkItem(unused => { processExecution(); });
+				// An exception on the pool thread would end the host, so a failed click ends here.
+				ThreadPool.QueueUserWorkItem(unused => { try { processExecution(); } catch { } });
 			}
 			else
 			{

@@ -139,6 +139,8 @@ namespace Zallenia.Lucene.Controls
 								ribCom.ParentTabName = duplicates[0].ParentTabName;
 								ribCom.ParentGroupName = duplicates[0].ParentGroupName;
 								ribCom.ContextObject = duplicates[0].ContextObject;
+								ribCom.ParentTabSetName = duplicates[0].ParentTabSetName;
+								ribCom.SupportedMode = duplicates[0].SupportedMode;
 
 								ribCom.ControlName = control.ControlName;
 								ribCom.ControlType = control.ControlType;

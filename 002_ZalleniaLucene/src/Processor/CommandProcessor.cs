@@ -178,13 +178,12 @@ namespace Zallenia.Lucene.Processor
         {
             foreach (var id in newIndex)
             {
-                // Group items are kept only when their ControlId is a key in the new, renumbered
-                // index.
+                // Group items are kept only when they are still in the new, renumbered index.
                 var group = id.Value as CommandGroup;
                 if (group != null)
                 {
                     for (int i = group.Items.Count - 1; i >= 0; i--)
-                        if (!newIndex.ContainsKey(group.Items[i].ControlId))
+                        if (!newIndex.Values.Contains(group.Items[i]))
                             group.Items.Remove(group.Items[i]);
                 }
             }

@@ -98,9 +98,9 @@ namespace Zallenia.Lucene.Searcher
                 var doc = new Document();
                 // The Id is stored as text but not indexed. It is only read back after a hit.
                 doc.Add(new StoredField(Fields.Id, command.Id.ToString(System.Globalization.CultureInfo.InvariantCulture)));
-                doc.Add(new TextField(Fields.Caption, command.Caption,
+                doc.Add(new TextField(Fields.Caption, command.Caption ?? string.Empty,
                                   Field.Store.YES));
-                doc.Add(new TextField(Fields.Description, command.Description,
+                doc.Add(new TextField(Fields.Description, command.Description ?? string.Empty,
                                   Field.Store.YES));
                 return doc;
             }
