@@ -102,6 +102,9 @@ namespace Zallenia.Tests
         [Fact]
         public void QuestionsListCommandsThatTheChatbotLaunches()
         {
+            // As at the host's start: the synonyms load before any Data maps the language.
+            Data.synonimizer = null;
+            Data.LemmLanguage = "Russian";
             using (var addIn = new AddIn("Word"))
             {
                 var balloon = addIn.Ask("text").Single();
@@ -116,8 +119,9 @@ namespace Zallenia.Tests
                 addIn.Ask("text");
                 Assert.Equal("Turned on.", addIn.Ask("yes").Single().Message);
                 Assert.Equal("Turned on.", addIn.Ask("second").Single().Message);
+                Assert.Equal("Done.", addIn.Ask("third").Single().Message);
                 addIn.Ask("undo");
-                Assert.Equal(new[] { "Mso Bold", "Mso Italic", "Control 128" }, addIn.Ran());
+                Assert.Equal(new[] { "Mso Bold", "Mso Italic", "Mso Underline", "Control 128" }, addIn.Ran());
                 int pairs = addIn.Events.Count / 2;
                 Assert.Equal(Enumerable.Repeat("busy", pairs), addIn.Events.Where(e => e == "busy"));
                 Assert.Equal(pairs, addIn.Events.Count(e => e == "free"));
@@ -125,7 +129,10 @@ namespace Zallenia.Tests
                 var found = addIn.Ask("how to insert a picture");
                 Assert.Equal("Let me look for how to insert a picture.", found[0].Message);
                 Assert.Equal("Insert pictures from your computer. (Insert)", texts(found[1])[0]);
+                Assert.Equal("Insert pictures from your computer. (Insert)", texts(addIn.Ask("photographs").Single())[0]);
                 Assert.Equal("Sorry, I don't understand. Try other words.", addIn.Ask("quantum flux").Single().Message);
+                Assert.Empty(addIn.Ask("yes"));
+                Assert.Equal(4, addIn.Ran().Length);
             }
         }
 

@@ -251,6 +251,8 @@ namespace Zallenia.Brains
             }
             else
             {
+                // The latest list is empty, so "yes" and "launch..." have nothing to run.
+                lastTopId = -1;
                 if (searcher.WereAnyCommandsFiltered)
                 {
                     sendMessageToUser(Data.chatbot.GetReply("_buttonInvisible"));

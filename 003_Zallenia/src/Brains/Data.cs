@@ -25,8 +25,8 @@ namespace Zallenia.Brains
         private static string languagePrefix = String.Empty;
 
         /// <summary>
-        /// Defaults to Russian until a Data instance maps the add-in language; languages outside
-        /// the two entries make the dictionary lookup throw.
+        /// Defaults to Russian until InitStaticData or a Data instance maps the add-in language;
+        /// languages outside the two entries make the dictionary lookup throw.
         /// </summary>
         public static string LemmLanguage = "Russian";
         private static readonly IDictionary<string, string> lemmLanguage = new Dictionary<string, string>()
@@ -138,6 +138,7 @@ namespace Zallenia.Brains
 
             Globals.ThisAddIn.SetLanguage();
             languagePrefix = Globals.ThisAddIn.LanguagePrefix.Replace("-", "_");
+            LemmLanguage = lemmLanguage[languagePrefix];
             if (chatbot == null)
             {
                 loadChatBot();
