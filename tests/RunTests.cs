@@ -98,6 +98,9 @@ namespace Zallenia.Tests
             ((RibbonCommand)byName(data, "PictureInsertFromFile")).Highlight();
             var hand = new System.Drawing.Point(pictures.Left + pictures.Width / 2 + 4, pictures.Top + pictures.Height / 2 + 4);
             Assert.Equal(hand, ((Form)HandPointerHolder.HandPointer).Location);
+            // The blink ends with the cursor on the control; no later test may meet its timer.
+            for (int i = 0; i < 150 && Cursor.Position != new System.Drawing.Point(hand.X - 4, hand.Y - 4); i++)
+                Thread.Sleep(20);
         }
 
         [Fact]
@@ -121,10 +124,16 @@ namespace Zallenia.Tests
                 Thread.Sleep(20);
             Assert.Equal(new[] { "Mso FunctionWizard" }, ran(application));
             string clipboard = null;
-            var reader = new Thread(() => clipboard = Clipboard.GetText());
-            reader.SetApartmentState(ApartmentState.STA);
-            reader.Start();
-            reader.Join();
+            // Under Mono the X selection can still be empty just after the setting thread ends.
+            for (int i = 0; i < 50 && string.IsNullOrEmpty(clipboard); i++)
+            {
+                var reader = new Thread(() => clipboard = Clipboard.GetText());
+                reader.SetApartmentState(ApartmentState.STA);
+                reader.Start();
+                reader.Join();
+                if (string.IsNullOrEmpty(clipboard))
+                    Thread.Sleep(20);
+            }
             Assert.Equal("SUMIF", clipboard);
         }
     }
