@@ -427,7 +427,7 @@ namespace Zallenia.CrossProduct
             }
         }
 
-        private void m_objWord_ProtectedViewWindowActivate(Word.ProtectedViewWindow param0)
+        private void m_objWord_ProtectedViewWindowActivate(Word.ProtectedViewWindow protectedViewWindow)
         {
             if (ProtectedViewActivated != null)
             {
@@ -483,7 +483,7 @@ namespace Zallenia.CrossProduct
             }
         }
 
-        private void m_objExcel_ProtectedViewWindowActivate(Excel.ProtectedViewWindow param0)
+        private void m_objExcel_ProtectedViewWindowActivate(Excel.ProtectedViewWindow protectedViewWindow)
         {
             if (ProtectedViewActivated != null)
             {
@@ -520,7 +520,7 @@ namespace Zallenia.CrossProduct
             }
         }
 
-        private void m_objPowerPoint_ProtectedViewWindowActivate(PowerPoint.ProtectedViewWindow param0)
+        private void m_objPowerPoint_ProtectedViewWindowActivate(PowerPoint.ProtectedViewWindow protectedViewWindow)
         {
             if (ProtectedViewActivated != null)
             {

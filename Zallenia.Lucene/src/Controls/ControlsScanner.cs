@@ -199,12 +199,12 @@ namespace Zallenia.Lucene.Controls
 			int i;
 			for (i = 0; i < RibbonsList.Count; i++)
 			{
-				string[] anyTokenArray = RibbonsList[i].FullDescription.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+				string[] descriptionLines = RibbonsList[i].FullDescription.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
 				string longRibDescription = RibbonsList[i].FullDescription;
 				// With three non-empty lines, the last line is dropped for the comparison, e.g.
 				// "A\nB\nC" becomes "A\nB".
-				if (anyTokenArray.Length == 3)
+				if (descriptionLines.Length == 3)
 				{
 					int lastEndl = longRibDescription.LastIndexOf('\n');
 					longRibDescription = longRibDescription.Substring(0, lastEndl).TrimEnd(new char[] { '\n' });
@@ -217,7 +217,7 @@ namespace Zallenia.Lucene.Controls
 					{
 						if (controlDescription != RibbonsList[i].Description && controlDescription != longRibDescription)
 						{
-							if (!(anyTokenArray.Any(token => token == controlDescription))
+							if (!(descriptionLines.Any(token => token == controlDescription))
 								&& controlDescription != RibbonsList[i].FullDescription)//fullDescription comparison needed in some cases (Mac)
 							{
 								continue;

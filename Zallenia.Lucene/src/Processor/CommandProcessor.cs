@@ -31,7 +31,7 @@ namespace Zallenia.Lucene.Processor
         /// Ids given by pushToIndex count down from -10, so ids after deduplication are always
         /// negative and do not reuse old ids.
         /// </summary>
-        private int controlId = -10;
+        private int nextId = -10;
 
         public CommandProcessor(CommandData commandData)
         {
@@ -79,10 +79,10 @@ namespace Zallenia.Lucene.Processor
 
             prepareNewIndex();
             // Survivors are renumbered, so old Ids are not valid against the new Commands.
-            foreach (var id3 in Commands.IDs)
+            foreach (var id in Commands.IDs)
             {
-                if (!markedIds.Contains(id3))
-                    pushToIndex(Commands[id3]);
+                if (!markedIds.Contains(id))
+                    pushToIndex(Commands[id]);
             }
 
             refreshCommandData();
@@ -171,7 +171,7 @@ namespace Zallenia.Lucene.Processor
 
         private void pushToIndex(CommandBase command)
         {
-            newIndex[controlId--] = command;
+            newIndex[nextId--] = command;
         }
 
         private void refreshCommandData()

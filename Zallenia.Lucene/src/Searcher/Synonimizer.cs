@@ -60,7 +60,7 @@ namespace Zallenia.Lucene.Searcher
                 for (int i = 0; i < count; i++)
                 {     
                     var synonimes = FindSynonyms(tocken[i]);
-                    foreach (var f in synonimes) tocken.Extend( f);
+                    foreach (var synonym in synonimes) tocken.Extend( synonym);
                 }
             }
         }
