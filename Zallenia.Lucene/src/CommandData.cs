@@ -216,10 +216,9 @@ namespace Zallenia.Lucene
                     var resultCommand = _fullIndex[result.Id];
                     if (resultCommand is Command)
                     {
-                        var commandSearchResult = result;
-                        commandSearchResult.Command = resultCommand;
+                        result.Command = resultCommand;
 
-                        searchResults.Add(commandSearchResult);
+                        searchResults.Add(result);
                     }
                 }
             }

@@ -31,10 +31,7 @@ namespace Zallenia.Lucene
             // RibbonsList must be set before Scan so ribbon commands are part of the result.
             scanner.RibbonsList = extractRibbon();
 
-
-            var resultedDictionary = scanner.Scan();
-            
-            return resultedDictionary;
+            return scanner.Scan();
         }
         
         private List<RibbonCommand> extractRibbon()

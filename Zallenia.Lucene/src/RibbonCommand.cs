@@ -199,7 +199,7 @@ namespace Zallenia.Lucene
                 fullDescription = control.Name;
             }
 
-            var command = new RibbonCommand
+            return new RibbonCommand
                               {
                                   ControlId = 0,
                                   Name = control.Name,
@@ -214,8 +214,6 @@ namespace Zallenia.Lucene
                                   ContextObject = contextObject,
                                   SupportedMode = compatibility
                               };
-
-            return command;
         }
     }
 }

@@ -111,7 +111,7 @@ namespace Zallenia.Lucene.Controls
 
 						comm = ribCom;
 						comm.Id = counter++;
-						commands[comm.Id] = (CommandBase)comm;
+						commands[comm.Id] = comm;
 
 						duplicates.Clear();
 
@@ -173,7 +173,7 @@ namespace Zallenia.Lucene.Controls
 							comm = new NonIndexableCommand(comm);
 						}
 						comm.Id = counter++;
-						commands[comm.Id] = (CommandBase)comm;
+						commands[comm.Id] = comm;
 
 						// The duplicates list only describes the current row.
 						duplicates.Clear();
@@ -425,14 +425,12 @@ namespace Zallenia.Lucene.Controls
 			Assembly assembly = Assembly.GetAssembly(typeof(ControlsDB));
 			officeApp = app;
 
-			Stream stream;
 			// GetManifestResourceStream returns null for a missing resource, and the StreamReader
 			// in LoadDB then throws.
 			var dbFileName = string.Format("Zallenia.Lucene.Controls.DBs._{0}.{1}Controls.txt",
 				app.ProductVersionByYear,
 				app.ProductName);
-			stream = assembly.GetManifestResourceStream(dbFileName);
-			return stream;
+			return assembly.GetManifestResourceStream(dbFileName);
 		}
 
 		private string getScreentip(string controlName)
@@ -464,8 +462,7 @@ namespace Zallenia.Lucene.Controls
 		{
 			try
 			{
-				string msg = officeApp.CommandBars.GetLabelMso(controlName);
-				return msg;
+				return officeApp.CommandBars.GetLabelMso(controlName);
 			}
 			catch
 			{
@@ -487,8 +484,7 @@ namespace Zallenia.Lucene.Controls
 		{
 			try
 			{
-				var result = officeApp.CommandBars.GetVisibleMso(controlName);
-				return result;
+				return officeApp.CommandBars.GetVisibleMso(controlName);
 			}
 			catch
 			{
