@@ -283,7 +283,7 @@ namespace Zallenia.Brains
         {
             if (bindingTimer != null)
             {
-                bindingTimer.Change(-1, -1);
+                bindingTimer.Change(Timeout.Infinite, Timeout.Infinite);
                 bindingTimer.Dispose();
             }
             bindingTimer = new Timer(new TimerCallback((dumb) => { BindTabs(); }));
